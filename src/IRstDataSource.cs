@@ -1,0 +1,7 @@
+namespace RstHsaMwRpcClientInterface
+{
+    public interface IRstDataSource
+    {
+        string GetData(string typeName);
+    }
+}
