@@ -41,13 +41,16 @@ namespace WMIClient
             var instances = CimSession.EnumerateInstances(_rstNamespace, typeName);
             foreach (var instance in instances)
             {
-                JObject jsonInstance = new JObject();
-                foreach(var properties in instance.CimInstanceProperties)
+                using (instance)
                 {
-                    JProperty property = new JProperty(properties.Name, properties.Value);
-                    jsonInstance.Add(property);
+                    JObject jsonInstance = new JObject();
+                    foreach(var properties in instance.CimInstanceProperties)
+                    {
+                        JProperty property = new JProperty(properties.Name, properties.Value);
+                        jsonInstance.Add(property);
+                    }
+                    jsonArray.Add(jsonInstance);
                 }
-                jsonArray.Add(jsonInstance);
             }
             // The result has the shape {"<typeName>":[{prop:value,...},...]}, and a class with no
             // instances gives an empty array.

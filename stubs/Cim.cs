@@ -11,7 +11,12 @@ namespace Microsoft.Management.Infrastructure
 {
     public record CimProperty(string Name, object Value);
 
-    public record CimInstance(IEnumerable<CimProperty> CimInstanceProperties);
+    public record CimInstance(IEnumerable<CimProperty> CimInstanceProperties) : IDisposable
+    {
+        public void Dispose()
+        {
+        }
+    }
 
     public class CimSession : IDisposable
     {
