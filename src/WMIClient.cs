@@ -44,10 +44,9 @@ namespace WMIClient
                 using (instance)
                 {
                     JObject jsonInstance = new JObject();
-                    foreach(var properties in instance.CimInstanceProperties)
+                    foreach (var cimProperty in instance.CimInstanceProperties)
                     {
-                        JProperty property = new JProperty(properties.Name, properties.Value);
-                        jsonInstance.Add(property);
+                        jsonInstance.Add(new JProperty(cimProperty.Name, cimProperty.Value));
                     }
                     jsonArray.Add(jsonInstance);
                 }
