@@ -59,13 +59,13 @@ namespace WMIClient
 
         public CimSession CreateLocalSession() 
         {
-            DComSessionOptions dComSession = new DComSessionOptions
+            DComSessionOptions sessionOptions = new DComSessionOptions
             {
                 Timeout = TimeSpan.FromSeconds(15)
             };
             // This calls the static CimSession.Create factory, not the lazy property of the same
             // name, so there is no recursion.
-            return CimSession.Create(_computerName, dComSession);
+            return CimSession.Create(_computerName, sessionOptions);
         }
 
         public void Dispose()
